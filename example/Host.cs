@@ -70,7 +70,7 @@ public static class Host
     public static string Screen()
     {
         StringBuilder screen = new StringBuilder();
-        screen.AppendLine("== " + SceneManager.GetActiveScene().name + " == time scale " + Time.timeScale.ToString(CultureInfo.InvariantCulture) + (AudioListener.pause ? ", audio paused" : ""));
+        screen.AppendLine("== " + SceneManager.GetActiveScene().name + " == time scale " + Time.timeScale.ToString(CultureInfo.InvariantCulture) + (AudioListener.pause ? ", audio paused" : ", audio on"));
         foreach (GameObject root in Engine.Objects.Where(o => o.transform.parent == null))
         {
             Print(root.transform, "", screen);
