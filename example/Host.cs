@@ -85,10 +85,12 @@ public static class Host
         screen.Append(indent + t.gameObject.name);
         if (t.gameObject.GetComponent<Button>())
             screen.Append(" [button]");
-        if (t.gameObject.GetComponent<Text>())
-            screen.Append(" \"" + t.gameObject.GetComponent<Text>().text + "\"");
-        if (t.gameObject.GetComponent<Slider>())
-            screen.Append(" value " + t.gameObject.GetComponent<Slider>().value.ToString(CultureInfo.InvariantCulture));
+        Text text = t.gameObject.GetComponent<Text>();
+        if (text)
+            screen.Append(" \"" + text.text + "\"");
+        Slider slider = t.gameObject.GetComponent<Slider>();
+        if (slider)
+            screen.Append(" value " + slider.value.ToString(CultureInfo.InvariantCulture));
         if (!t.position.Equals(default(Vector3)))
             screen.Append(" at " + t.position);
         if (!t.rotation.eulerAngles.Equals(default(Vector3)))
