@@ -81,9 +81,9 @@ public class LevelSelection : MonoBehaviour
     private int GetBtnIndex(GameObject btn)
     {
         int index = 0;
-        foreach (GameObject btnIndex in levelSelButtons)
+        foreach (GameObject levelBtn in levelSelButtons)
         {
-            if (btnIndex.Equals(btn))
+            if (levelBtn.Equals(btn))
             {
                 return index;
             }
