@@ -22,7 +22,7 @@ public class GameplayUIManager : MonoBehaviour
 
     private float _totalTime;
 
-    private bool doStart;
+    private bool _isTimerRunning;
 
     private int _totalCheckPoints;
 
@@ -56,12 +56,12 @@ public class GameplayUIManager : MonoBehaviour
     {
         _totalTime = totalTime;
         // From here the countdown runs every frame. Nothing in this class stops it.
-        doStart = true;
+        _isTimerRunning = true;
     }
 
     private void Update()
     {
-        if (doStart)
+        if (_isTimerRunning)
         {
             // Uses scaled time, so the 0.001 time scale of the pause and end screens nearly
             // freezes it.
