@@ -45,11 +45,11 @@ public class GameplayUIManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Callers pass the picked count, so the label reads picked / total, for example "2 / 5".
+    /// The label reads picked / total, for example "2 / 5".
     /// </summary>
-    public void UpdateRemainingCheckpointsCount(int remaining)
+    public void UpdateRemainingCheckpointsCount(int pickedCheckpoints)
     {
-        _remainingCheckpoints.text = remaining + " / " + _totalCheckPoints;
+        _remainingCheckpoints.text = pickedCheckpoints + " / " + _totalCheckPoints;
     }
 
     public void StartTimer(float totalTime)
