@@ -186,9 +186,16 @@ public class GameplayController : MonoBehaviour
     public void LevelCompleted()
     {
         _selectedLevel._isCompleted = true;
-        // Adds one on every call. A missing key reads as 0, so the first win stores 1.
-        PlayerPrefs.SetInt("UNLOCKED_LEVELS", PlayerPrefs.GetInt("UNLOCKED_LEVELS") + 1);
-        PlayerPrefs.Save();
+        // The level is over, so the pending timeout must not run it again.
+        CancelInvoke();
+        // Only a win of the last unlocked level, or of one past it, unlocks one more, capped at
+        // levels.Length. A missing key reads as 0, so the first win stores 1.
+        int unlockedLevelsCount = PlayerPrefs.GetInt("UNLOCKED_LEVELS");
+        if (unlockedLevelsCount < levels.Length && RememberSelectedLevel() + 1 >= unlockedLevelsCount)
+        {
+            PlayerPrefs.SetInt("UNLOCKED_LEVELS", unlockedLevelsCount + 1);
+            PlayerPrefs.Save();
+        }
 
         // Only the player's vehicle is silenced; AI car audio stays enabled.
         foreach (AudioSource source in _selectedPlayerVehicle.GetComponentsInChildren<AudioSource>())
@@ -205,6 +212,11 @@ public class GameplayController : MonoBehaviour
 
     public void LevelFailed()
     {
+        // The level fails once: Update schedules no other fail, and the timeout or a pending win
+        // is dropped.
+        enabled = false;
+        CancelInvoke();
+
         foreach (AudioSource source in _selectedPlayerVehicle.GetComponentsInChildren<AudioSource>())
         {
             source.enabled = false;

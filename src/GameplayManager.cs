@@ -173,10 +173,12 @@ public class GameplayManager : MonoBehaviour
     public void LevelCompleted()
     {
         _selectedLevel._isCompleted = true;
-        // Capped at levels.Length. For example, with 5 levels and 5 unlocked, a replayed win
-        // changes nothing. A missing key reads as 0.
+        // The level is over, so the pending timeout must not run it again.
+        CancelInvoke();
+        // Only a win of the last unlocked level, or of one past it, unlocks one more, capped at
+        // levels.Length. A replayed earlier level changes nothing. A missing key reads as 0.
         int unlockedLevelsCount = PlayerPrefs.GetInt("UNLOCKED_LEVELS:" + SceneManager.GetActiveScene().name);
-        if (unlockedLevelsCount < levels.Length)
+        if (unlockedLevelsCount < levels.Length && RememberSelectedLevel() + 1 >= unlockedLevelsCount)
         {
             PlayerPrefs.SetInt("UNLOCKED_LEVELS:" + SceneManager.GetActiveScene().name, unlockedLevelsCount + 1);
             PlayerPrefs.Save();
@@ -197,6 +199,11 @@ public class GameplayManager : MonoBehaviour
 
     public void LevelFailed()
     {
+        // The level fails once: Update schedules no other fail, and the timeout or a pending win
+        // is dropped.
+        enabled = false;
+        CancelInvoke();
+
         foreach (AudioSource source in _selectedPlayerVehicle.GetComponentsInChildren<AudioSource>())
         {
             source.enabled = false;

@@ -205,12 +205,18 @@ namespace UnityEngine
             return invokes.Any(i => i.Key == methodName);
         }
 
+        public void CancelInvoke()
+        {
+            invokes.Clear();
+        }
+
         internal void RunDueInvokes()
         {
             foreach (KeyValuePair<string, double> due in invokes.Where(i => i.Value <= Time.now).ToList())
             {
-                invokes.Remove(due);
-                Call(due.Key);
+                // One that an earlier call cancelled does not run.
+                if (invokes.Remove(due))
+                    Call(due.Key);
             }
         }
 

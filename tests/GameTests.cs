@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -11,8 +13,12 @@ using Xunit;
 // commands and the example's scenes.
 public class GameTests
 {
+    // What the scripts print: ads, analytics and logs.
+    private readonly StringWriter _printed = new StringWriter();
+
     public GameTests()
     {
+        Console.SetOut(_printed);
         PlayerPrefs.DeleteAll();
         Time.timeScale = 1f;
         AudioListener.pause = false;
@@ -36,6 +42,8 @@ public class GameTests
         GotoLevelSelection();
         Run("click DESERT", "click Level1", "wait 2");
     }
+
+    private int Printed(string line) => _printed.ToString().Split(line).Length - 1;
 
     private static string Scene => SceneManager.GetActiveScene().name;
 
@@ -135,6 +143,9 @@ public class GameTests
         Run("wait 1.5");
         Assert.NotNull(Find("CompleteScreen"));
         Assert.Equal(2, PlayerPrefs.GetInt("UNLOCKED_LEVELS:Desert"));
+        // Past the level's time, under the slowed end screen, the win is not run again.
+        Run("wait 60000");
+        Assert.Equal(1, Printed("[analytics] Level_Complated"));
 
         Run("click Replay");
         Assert.Equal("0 / 3", TextOf("Checkpoints"));
@@ -152,6 +163,9 @@ public class GameTests
         Assert.NotNull(Find("FailScreen"));
         Assert.Null(Find("CompleteScreen"));
         Assert.Equal(1, PlayerPrefs.GetInt("UNLOCKED_LEVELS:Desert"));
+        // Neither the fail check nor the level's timeout fails it again.
+        Run("wait 60000");
+        Assert.Equal(1, Printed("[analytics] Level_Failed"));
     }
 
     [Fact]
