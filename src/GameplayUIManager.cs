@@ -55,7 +55,7 @@ public class GameplayUIManager : MonoBehaviour
     public void StartTimer(float totalTime)
     {
         _totalTime = totalTime;
-        // From here the countdown runs every frame. Nothing in this class stops it.
+        // From here the countdown runs every frame, and it stops going down at zero.
         _isTimerRunning = true;
     }
 
@@ -65,7 +65,7 @@ public class GameplayUIManager : MonoBehaviour
         {
             // Uses scaled time, so the 0.001 time scale of the pause and end screens nearly
             // freezes it.
-            _totalTime -= Time.deltaTime;
+            _totalTime = Mathf.Max(_totalTime - Time.deltaTime, 0f);
             UpdateLevelTimer(_totalTime);
         }
     }

@@ -287,6 +287,8 @@ namespace UnityEngine
         public static int FloorToInt(float f) => (int)Math.Floor(f);
 
         public static int RoundToInt(float f) => (int)Math.Round(f);
+
+        public static float Max(float a, float b) => Math.Max(a, b);
     }
 
     public static class Debug
